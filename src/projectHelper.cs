@@ -196,9 +196,16 @@ namespace MyWorkTimer
         /// </summary>
         ~projectHelper()
         {
-            if (projectDb != null)
+            try
             {
-                projectDb.Close();
+                if (projectDb != null)
+                {
+                    projectDb.Close();
+                }
+            }
+            catch (ObjectDisposedException)
+            {
+                // At exit the connection may have been finalized first; it is already released.
             }
         }
     }
