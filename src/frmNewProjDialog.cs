@@ -41,6 +41,7 @@ namespace MyWorkTimer {
 
         private void btnMakeProj_Click(System.Object sender, System.EventArgs e) {
             int error_checker = 0;
+            projectHelper newProject = null;
 
             // The path box is read-only and is filled only when the save dialog is confirmed, so
             // an empty box means no file was chosen yet.
@@ -62,7 +63,7 @@ namespace MyWorkTimer {
                 // time of the click.
                 int current_time = helpers.getUnixTimestamp();
 
-                projectHelper newProject = new projectHelper(txtProjFilePath.Text, true);
+                newProject = new projectHelper(txtProjFilePath.Text, true);
                 // Step is 25 and there are four steps, so the bar reaches 100 only when every step
                 // succeeds: 4 × 25 = 100.
                 creationProgress.PerformStep();
@@ -88,6 +89,12 @@ namespace MyWorkTimer {
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // If a step throws, the later steps never run and the bar stays where it got to.
                 error_checker = 1;
+            }
+            finally {
+                // Closed here on success or failure, so the file is not held until the finalizer.
+                if (newProject != null) {
+                    newProject.projectDb.Close();
+                }
             }
 
             if (error_checker == 1) {

@@ -181,6 +181,8 @@ namespace MyWorkTimer
                     // it, unchecked, into a negative number.
                     totalSeconds = totalSeconds + result;
                 }
+                sql_reader.Close();
+                sql_command.Dispose();
                 return totalSeconds;
             }
             catch (SQLiteException ex)
@@ -191,8 +193,8 @@ namespace MyWorkTimer
         }
 
         /// <summary>
-        /// The finalizer runs on the garbage collector's thread at an unpredictable time, so the
-        /// connection stays open until then.
+        /// The finalizer runs on the garbage collector's thread at an unpredictable time, so a
+        /// connection that the caller does not close stays open until then.
         /// </summary>
         ~projectHelper()
         {
