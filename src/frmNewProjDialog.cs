@@ -45,7 +45,7 @@ namespace MyWorkTimer {
 
             // The path box is read-only and is filled only when the save dialog is confirmed, so
             // an empty box means no file was chosen yet.
-            if ((txtProjFilePath.Text == System.String.Empty) | (txtProjFilePath.Text == System.String.Empty)) {
+            if (txtProjFilePath.Text == System.String.Empty) {
                 MessageBox.Show("Please select where you want to save your project file.", 
                     "Error", 
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
