@@ -83,8 +83,8 @@ namespace MyWorkTimer {
                 newProject.executeQuery(stmt);
                 creationProgress.PerformStep();
             }
-            catch (System.Exception oDB) {
-                MessageBox.Show("Error making project. " + oDB.Message, 
+            catch (System.Exception ex) {
+                MessageBox.Show("Error making project. " + ex.Message, 
                     "Error", 
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // If a step throws, the later steps never run and the bar stays where it got to.
